@@ -1,0 +1,29 @@
+using UnityEngine;
+using System.Collections;
+
+public class shootAtPlayer_script : MonoBehaviour {
+	Transform p;
+	public GameObject arrow;
+
+	void Start () {
+		p = GameObject.Find("Player").transform;
+		StartCoroutine(shootArrow());
+	}
+
+	void Update () {
+		LookAwayFrom(p.position);
+	}
+
+	IEnumerator shootArrow() {
+		GameObject A = Instantiate(arrow, transform.position, transform.rotation) as GameObject;
+		A.GetComponent<arrow_script>().speed = 20;
+		A.gameObject.layer = 20;
+		yield return new WaitForSeconds(2f);
+		StartCoroutine(shootArrow());
+	}
+
+	void LookAwayFrom(Vector3 point) {
+		point = 2 * transform.position - point;
+		transform.LookAt(point);
+	}
+}

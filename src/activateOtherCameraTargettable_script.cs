@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class activateOtherCameraTargettable_script : MonoBehaviour {
+
+	public GameObject[] cameraTargettable;
+	Animator playerAnimator;
+
+	void Start () {
+
+		playerAnimator = GameObject.Find("Player").transform.GetChild(0).GetComponent<Animator>();
+
+		if(GameObject.Find("lightBeam").GetComponent<moveLight_script>().followingTarget == false){
+			for(int i = 0; i < cameraTargettable.Length; i++){
+				cameraTargettable[i].transform.position = new Vector3(cameraTargettable[i].transform.position.x,
+				                                                      -5.95f,
+				                                                      cameraTargettable[i].transform.position.z);
+			}
+		}else{
+			Destroy (GetComponent<activateOtherCameraTargettable_script>());
+		}
+	}
+	
+	void Update () {
+		
+	}
+
+	void OnTriggerEnter (Collider c) {
+
+		if(c.gameObject.name == "sword"){
+			for(int i = 0; i < cameraTargettable.Length; i++){
+				cameraTargettable[i].SendMessage("activate");
+				Destroy(GetComponent<activateOtherCameraTargettable_script>());
+				playerAnimator.SetFloat("eventIndex", 0);
+				playerAnimator.Play("player_events");
+			}
+		}
+	}
+
+}
