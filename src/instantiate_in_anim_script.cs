@@ -144,6 +144,11 @@ public class instantiate_in_anim_script : MonoBehaviour {
 		transform.parent.SendMessage("startCoroutineResetCloth");
 	}
 
+	void stopPlayer(){
+
+		transform.parent.SendMessage("stopPlayer");
+	}
+
 	void emitLandingSmoke () {
 
 		Vector3 v = new Vector3(transform.position.x,

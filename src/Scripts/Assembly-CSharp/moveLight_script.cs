@@ -200,7 +200,7 @@ public class moveLight_script : MonoBehaviour
 		player.SendMessage ("endLevel_reached");
 		sceneData.endOfLevelReached = true;
 		StartCoroutine (endLevel_Grow_ParticleSystem ());
-		PlayerPrefs.SetInt (SceneManager.GetActiveScene ().buildIndex + "_completed", 1);
+		PlayerPrefs.SetInt (SceneManager.GetActiveScene ().name + "_completed", 1);
 		impact.SendMessage ("playImpact");
 		stop = true;
 		StartCoroutine (setEndlightIntensity (8));
