@@ -9,7 +9,14 @@ using Xunit;
 
 public abstract class World
 {
-	protected World () => Scenes.Start ();
+	protected World ()
+	{
+		// the scripts' statics live on from scene to scene, as in the engine; each test starts a fresh game
+		foreach (var f in typeof (sceneData).GetFields (System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+			f.SetValue (null, f.FieldType.IsValueType ? Activator.CreateInstance (f.FieldType) : null);
+		sceneData.music = sceneData.demo = true;
+		Scenes.Start ();
+	}
 
 	protected static GameObject Find (string name) => GameObject.Find (name);
 	protected static T Script<T> (string name) => GameObject.Find (name).GetComponent<T> ();

@@ -232,7 +232,6 @@ public static class Scenes
 		var cam = Make ("Main Camera", null, new Vector3 (path [0].x, cameraHeight, path [0].z - 68), 29, "MainCamera");
 		cam.transform.rotation = Quaternion.Euler (30, 0, 0);
 		Add<Camera> (cam).orthographicSize = cameraSize;
-		Add<Rigidbody> (cam).isKinematic = true;
 		var view = Box (cam, new Vector3 (2 * cameraSize * 1920 / 1200f, 200, 4 * cameraSize), true);
 		view.center = new Vector3 (0, -cameraHeight, 68);
 		Add<AudioSource> (cam);
@@ -260,7 +259,7 @@ public static class Scenes
 		var endLevel = Menu ("endLevelMenu", menu.transform);
 		var panel = Make ("panel", endLevel.transform);
 		Add<Animator> (UIButton ("nextLevel", panel.transform));
-		UIButton ("mainMenu", panel.transform);
+		UIButton ("backToMainMenu", panel.transform);
 		UIButton ("quit", panel.transform);
 		Make ("title", panel.transform);
 		Add<EventSystem> (Make ("eventSystemHolder", panel.transform));
