@@ -163,10 +163,15 @@ public class menuFunction_script : MonoBehaviour {
     public void quit() {
         // record the current progression
 
+        if (GameObject.Find("lightBeam") != null) {
+            index = GameObject.Find("lightBeam").GetComponent<moveLight_script>().index;
+        }
         // record the other levels progression
         PlayerPrefs.SetInt("level_index_" + SceneManagement.SceneManager.GetActiveScene().buildIndex, index);
         // set the current level 
-        PlayerPrefs.SetInt("currentLevel", SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        if (SceneManagement.SceneManager.GetActiveScene().buildIndex != 0) {
+            PlayerPrefs.SetInt("currentLevel", SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        }
         // record the state of the current level
         if (SceneManagement.SceneManager.GetActiveScene().buildIndex != 0 && lightBeam.GetComponent<moveLight_script>().followingTarget) {
             PlayerPrefs.SetFloat("level_" + SceneManagement.SceneManager.GetActiveScene().buildIndex + "_PosX", lightBeam.transform.position.x);
