@@ -228,12 +228,13 @@ public static class Scenes
 		move.wallHitSound = Clip ();
 		move.runSmoke = smoke;
 
-		// MAIN CAMERA, turned 30 degrees down, with the box of its view
+		// MAIN CAMERA, turned 30 degrees down, with the box of its view: at the player's height (2 above the floor),
+		// less the player's own size, as boxes are not turned
 		var cam = Make ("Main Camera", null, new Vector3 (path [0].x, cameraHeight, path [0].z - 68), 29, "MainCamera");
 		cam.transform.rotation = Quaternion.Euler (30, 0, 0);
 		Add<Camera> (cam).orthographicSize = cameraSize;
-		var view = Box (cam, new Vector3 (2 * cameraSize * 1920 / 1200f, 200, 4 * cameraSize), true);
-		view.center = new Vector3 (0, -cameraHeight, 68);
+		var view = Box (cam, new Vector3 (2 * cameraSize * 1920 / 1200f - 1.5f, 200, 4 * cameraSize - 1.5f), true);
+		view.center = new Vector3 (0, -cameraHeight, 68 - 3.46f);
 		Add<AudioSource> (cam);
 		var follow = Add<cameraFollow_script> (cam);
 		follow.target = lightBeam.transform;
@@ -345,13 +346,18 @@ public static class Scenes
 			["player_attacking"] = S (0.3f, "player_idle", (0f, "swooshSound", null)),
 			["player_grab"] = S (1f, null),
 			["player_bendingBow"] = S (0.3f, "player_bowBended", (0f, "playSound", 5)),
-			["player_bowBended"] = new AnimatorState { next = "player_firingBow", whenBool = "fireArrow" },
+			["player_bowBended"] = S (0, null),
 			["player_firingBow"] = S (0.2f, "player_idle", (0.02f, "instantiateArrow", null), (0.02f, "playSound", 6)),
 			["player_dying"] = S (1f, "player_dead", (0f, "dyingParticle", null), (1f, "activeDeadMenu", null)),
 			["player_dead"] = S (1f, null, (0f, "stopPlayer", null)),
 			["player_end"] = S (1f, "player_leavingLevel", (0f, "materialToWhite", null)),
 			["player_leavingLevel"] = S (1f, null),
 		};
+		c ["player_bowBended"].transitions.Add (new AnimatorTransition { parameter = "fireArrow", value = true, state = "player_firingBow" });
+		// the moving states follow the Integer "state" that player_move_script sets: 0 idle, 1 walking, 2 running, 4 falling
+		foreach (var moving in new[] { "player_idle", "player_walking", "player_running" })
+			foreach (var (value, state) in new[] { (0, "player_idle"), (1, "player_walking"), (2, "player_running"), (4, "player_falling") })
+				c [moving].transitions.Add (new AnimatorTransition { parameter = "state", value = value, state = state });
 		return c;
 	}
 }

@@ -5,14 +5,21 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	/// <summary>A state of the plain controller: its length, the state that follows when it ends (or, when whenBool is
-	/// set, as soon as that Bool parameter is true; with no next state it loops), and the events its clip fires.</summary>
+	/// <summary>A state of the plain controller: its length, the state that follows when it ends (with none it loops), the
+	/// transitions taken as soon as a parameter (a Bool or an Integer) has their value, and the events its clip fires.</summary>
 	public class AnimatorState
 	{
 		public float length;
 		public string next;
-		public string whenBool;
+		public List<AnimatorTransition> transitions = new List<AnimatorTransition> ();
 		public List<AnimationEvent> events = new List<AnimationEvent> ();
+	}
+
+	public class AnimatorTransition
+	{
+		public string parameter;
+		public object value;
+		public string state;
 	}
 
 	/// <summary>A method sent by SendMessage to the Animator's object when the state's time passes `time`.</summary>
@@ -99,9 +106,12 @@ namespace UnityEngine
 				Engine.SendMessage (gameObject, e.functionName, e.parameter);
 			}
 			if (playing != null) return;
-			if (s.whenBool != null) {
-				if (GetBool (s.whenBool)) Enter (s.next, 0);
-			} else if (s.length > 0 && to >= s.length) {
+			foreach (var t in s.transitions)
+				if (t.state != state && Equals (parameters.TryGetValue (t.parameter, out var v) ? v : System.Activator.CreateInstance (t.value.GetType ()), t.value)) {
+					Enter (t.state, 0);
+					return;
+				}
+			if (s.length > 0 && to >= s.length) {
 				if (s.next != null) Enter (s.next, 0);
 				else { stateTime -= s.length; entered = true; }
 			}
