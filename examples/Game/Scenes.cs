@@ -244,6 +244,8 @@ public static class Scenes
 		var white = Make ("whiteSprite", cam.transform);
 		Add<SpriteRenderer> (white).color = new Color (1, 1, 1, 0);
 		Add<fade_script> (white).sprites = new[] { new Sprite { name = "white" } };
+		Make ("foreground", cam.transform);
+		Make ("cursorCube", cam.transform);
 
 		// HEALTH BAR
 		var hb = Make ("hb");
@@ -353,6 +355,7 @@ public static class Scenes
 			["player_end"] = S (1f, "player_leavingLevel", (0f, "materialToWhite", null)),
 			["player_leavingLevel"] = S (1f, null),
 		};
+		c ["player_grab"].transitions.Add (new AnimatorTransition { parameter = "isGrabbing", value = false, state = "player_idle" });
 		c ["player_bowBended"].transitions.Add (new AnimatorTransition { parameter = "fireArrow", value = true, state = "player_firingBow" });
 		// the moving states follow the Integer "state" that player_move_script sets: 0 idle, 1 walking, 2 running, 4 falling
 		foreach (var moving in new[] { "player_idle", "player_walking", "player_running" })
