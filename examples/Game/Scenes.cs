@@ -46,6 +46,7 @@ public static class Scenes
 		var go = new GameObject (name) { layer = layer, tag = tag };
 		go.transform.parent = parent;
 		go.transform.localPosition = position;
+		go.transform.localRotation = Quaternion.identity;
 		return go;
 	}
 
