@@ -16,6 +16,7 @@ public class CameraTests : World
 		Engine.Step (10);
 		Assert.Equal (target.transform, cam.GetComponent<cameraFollow_script> ().target);
 		Assert.Equal (target.transform, sceneData.currentCameraTarget);
+		Assert.Equal (target.transform, Light.currentTarget);
 		Assert.True (Vector3.Distance (cam.position, new Vector3 (0, cam.position.y, -7.5f - 68)) < before);
 		NoErrors ();
 	}

@@ -70,21 +70,19 @@ public class CombatTests : World
 		Assert.Equal (0, PlayerAnim.GetFloat ("attackIndex"));
 	}
 
-	[Theory]
-	[InlineData (23, "Untagged", false)]
-	[InlineData (14, "cameraTargettable", true)]
-	public void ASwordHitOnAWallThrowsThePlayerBackAndOnACameraTargettableSendsTheLightThere (int layer, string tag, bool light)
+	[Fact]
+	public void ASwordHitOnAWallThrowsThePlayerBackAndLeavesTheLightAndCamera ()
 	{
 		Level (1);
-		var block = Block ("block", new Vector3 (0, 2, -7.5f), layer, tag);
+		Block ("wall", new Vector3 (0, 2, -7.5f), 23);
 		Move.hasSword = true;
 		Press ("xButton");
 		Engine.Step (3);
 		Assert.Equal ("player_events", PlayerAnim.currentState);
 		Assert.Equal (4, PlayerAnim.GetFloat ("eventIndex"));
 		Assert.True (Player.GetComponent<Rigidbody> ().velocity.z < -5);
-		Assert.Equal (light, Light.currentTarget == block.transform);
-		Assert.Equal (light, Camera.main.GetComponent<cameraFollow_script> ().target == block.transform);
+		Assert.Equal (Find ("Path").transform.GetChild (0), Light.currentTarget);
+		Assert.Equal (Find ("lightBeam").transform, Camera.main.GetComponent<cameraFollow_script> ().target);
 	}
 
 	[Fact]
