@@ -33,7 +33,6 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public int fullPathHash { get; internal set; }
-		public float normalizedTime { get; internal set; }
 	}
 
 	public class Animator : Behaviour
@@ -74,11 +73,8 @@ namespace UnityEngine
 			entered = true;
 		}
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layerIndex)
-		{
-			float length = controller.TryGetValue (state, out var s) ? s.length : 0;
-			return new AnimatorStateInfo { fullPathHash = StringToHash ("BaseLayer." + state), normalizedTime = length > 0 ? stateTime / length : 0 };
-		}
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layerIndex) =>
+			new AnimatorStateInfo { fullPathHash = StringToHash ("BaseLayer." + state) };
 
 		T Get<T> (string name) => parameters.TryGetValue (name, out var v) ? (T)v : default;
 		public float GetFloat (string name) => Get<float> (name);

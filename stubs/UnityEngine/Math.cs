@@ -10,7 +10,7 @@ namespace UnityEngine
 		public void Set (float x, float y) { this.x = x; this.y = y; }
 		public float magnitude => (float)Math.Sqrt (x * x + y * y);
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector2 (x / m, y / m) : new Vector2 (); } }
-		public static float Dot (Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+		internal static float Dot (Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 		public static float Distance (Vector2 a, Vector2 b) => (a - b).magnitude;
 		public static float Angle (Vector2 a, Vector2 b)
 		{
@@ -43,16 +43,15 @@ namespace UnityEngine
 		public static Vector3 zero => new Vector3 (0, 0, 0);
 		public static Vector3 one => new Vector3 (1, 1, 1);
 		public static Vector3 up => new Vector3 (0, 1, 0);
-		public static Vector3 down => new Vector3 (0, -1, 0);
 		public static Vector3 forward => new Vector3 (0, 0, 1);
 		public static Vector3 back => new Vector3 (0, 0, -1);
 		public static Vector3 left => new Vector3 (-1, 0, 0);
-		public static Vector3 right => new Vector3 (1, 0, 0);
+		internal static Vector3 right => new Vector3 (1, 0, 0);
 		public float magnitude => (float)Math.Sqrt (x * x + y * y + z * z);
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public static float Dot (Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-		public static Vector3 Cross (Vector3 a, Vector3 b) => new Vector3 (a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-		public static Vector3 Scale (Vector3 a, Vector3 b) => new Vector3 (a.x * b.x, a.y * b.y, a.z * b.z);
+		internal static float Dot (Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+		internal static Vector3 Cross (Vector3 a, Vector3 b) => new Vector3 (a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+		internal static Vector3 Scale (Vector3 a, Vector3 b) => new Vector3 (a.x * b.x, a.y * b.y, a.z * b.z);
 		public static float Distance (Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01 (t); return a + (b - a) * t; }
 		public static Vector3 operator + (Vector3 a, Vector3 b) => new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z);
@@ -107,7 +106,7 @@ namespace UnityEngine
 			return d >= 359.9999f ? 0 : d;
 		}
 
-		public static Quaternion Inverse (Quaternion q) => new Quaternion (-q.x, -q.y, -q.z, q.w);
+		internal static Quaternion Inverse (Quaternion q) => new Quaternion (-q.x, -q.y, -q.z, q.w);
 
 		public static Quaternion operator * (Quaternion a, Quaternion b) => new Quaternion (
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -168,7 +167,7 @@ namespace UnityEngine
 		public Color (float r, float g, float b) : this (r, g, b, 1) { }
 		public static Color white => new Color (1, 1, 1, 1);
 		public static Color red => new Color (1, 0, 0, 1);
-		public static Color clear => new Color (0, 0, 0, 0);
+		internal static Color clear => new Color (0, 0, 0, 0);
 		public static Color Lerp (Color x, Color y, float t)
 		{
 			t = Mathf.Clamp01 (t);
@@ -181,16 +180,16 @@ namespace UnityEngine
 	{
 		public Vector3 center, size;
 		public Bounds (Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 extents => size * 0.5f;
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
+		internal Vector3 extents => size * 0.5f;
+		internal Vector3 min => center - extents;
+		internal Vector3 max => center + extents;
 	}
 
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
 		public const float Rad2Deg = 57.29578f;
-		public const float Deg2Rad = PI / 180f;
+		internal const float Deg2Rad = PI / 180f;
 		public const float Infinity = float.PositiveInfinity;
 		public static float Abs (float f) => Math.Abs (f);
 		public static float Max (float a, float b) => Math.Max (a, b);
@@ -198,7 +197,7 @@ namespace UnityEngine
 		public static float Cos (float f) => (float)Math.Cos (f);
 		public static float Atan2 (float y, float x) => (float)Math.Atan2 (y, x);
 		public static float Clamp (float v, float min, float max) => v < min ? min : v > max ? max : v;
-		public static float Clamp01 (float v) => Clamp (v, 0, 1);
+		internal static float Clamp01 (float v) => Clamp (v, 0, 1);
 		public static float Lerp (float a, float b, float t) => a + (b - a) * Clamp01 (t);
 		public static float MoveTowards (float current, float target, float maxDelta) =>
 			Math.Abs (target - current) <= maxDelta ? target : current + Math.Sign (target - current) * maxDelta;

@@ -76,7 +76,7 @@ namespace UnityEngine
 
 		public T AddComponent<T> () where T : Component, new() => (T)AddComponent (typeof (T));
 
-		public Component AddComponent (Type type)
+		internal Component AddComponent (Type type)
 		{
 			var c = (Component)Activator.CreateInstance (type, true);
 			c.gameObject = this;
@@ -153,7 +153,7 @@ namespace UnityEngine
 		public static void print (object message) => Debug.Log (message);
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[NonSerialized] internal Transform parentTransform;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform> ();
@@ -185,9 +185,8 @@ namespace UnityEngine
 
 		public int childCount => children.Count;
 		public Transform GetChild (int index) => children [index];
-		public IEnumerator GetEnumerator () => children.ToList ().GetEnumerator ();
 
-		public Vector3 lossyScale => parentTransform is null ? localScale : Vector3.Scale (parentTransform.lossyScale, localScale);
+		internal Vector3 lossyScale => parentTransform is null ? localScale : Vector3.Scale (parentTransform.lossyScale, localScale);
 
 		public Vector3 position {
 			get => parentTransform is null ? localPosition : parentTransform.position + parentTransform.rotation * Vector3.Scale (parentTransform.lossyScale, localPosition);
@@ -206,7 +205,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler (value); }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler (value); }
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 up => rotation * Vector3.up;
 		public Vector3 TransformDirection (Vector3 direction) => rotation * direction;
 		public void Translate (Vector3 translation) => position += rotation * translation;
 		public void Rotate (float x, float y, float z) => localRotation = localRotation * Quaternion.Euler (x, y, z);

@@ -38,7 +38,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public bool isKinematic;
-		public float mass = 1;
+		internal float mass = 1;
 
 		public void AddRelativeForce (Vector3 force) => velocity += transform.rotation * force / mass * 0.02f;
 	}
