@@ -36,10 +36,12 @@ public static class Program
 		}
 	}
 
+	// the menu object of the active scene: mainMenu in the main menu, menu in a level
+	static GameObject Menu () => new[] { "mainMenu", "menu" }.Select (GameObject.Find).FirstOrDefault (g => g != null);
+
 	static void Click (string method, int? arg)
 	{
-		var menu = new[] { "mainMenu", "menu" }.Select (GameObject.Find).FirstOrDefault (g => g != null);
-		var script = menu?.GetComponent<menuFunction_script> ();
+		var script = Menu ()?.GetComponent<menuFunction_script> ();
 		typeof (menuFunction_script).GetMethod (method).Invoke (script, arg.HasValue ? new object[] { arg.Value } : null);
 	}
 
@@ -53,7 +55,7 @@ public static class Program
 		if (light != null) s += " light " + light.GetComponent<moveLight_script> ().index;
 		var hb = GameObject.Find ("hb");
 		if (hb != null) s += " health " + hb.GetComponent<healthBar_script> ().health;
-		var menu = new[] { "mainMenu", "menu" }.Select (GameObject.Find).FirstOrDefault (g => g != null);
+		var menu = Menu ();
 		if (menu != null)
 			s += " menus [" + string.Join (",", Enumerable.Range (0, menu.transform.childCount).Select (menu.transform.GetChild)
 				.Where (t => t.gameObject.activeSelf).Select (t => t.name)) + "]";

@@ -115,12 +115,13 @@ namespace UnityEngine
 			}
 		}
 
-		static List<MonoBehaviour> Running () =>
-			objects.Where (g => g.inScene && !g.destroyed && g.activeInHierarchy).SelectMany (g => g.components.OfType<MonoBehaviour> ())
-				.Where (b => b.started && b.enabled && !b.destroyed).ToList ();
+		// the objects of the running scene that are active
+		internal static IEnumerable<GameObject> Active () => objects.Where (g => g.inScene && !g.destroyed && g.activeInHierarchy);
+
+		static List<MonoBehaviour> Running () => Live<MonoBehaviour> ().Where (b => b.started && b.enabled).ToList ();
 
 		internal static List<T> Live<T> () where T : Component =>
-			objects.Where (g => g.inScene && !g.destroyed && g.activeInHierarchy).SelectMany (g => g.components.OfType<T> ()).Where (c => !c.destroyed).ToList ();
+			Active ().SelectMany (g => g.components.OfType<T> ()).Where (c => !c.destroyed).ToList ();
 
 		internal static IEnumerable<GameObject> Hierarchy (GameObject go) =>
 			new[] { go }.Concat (go.transform.children.SelectMany (t => Hierarchy (t.gameObject)));
@@ -223,16 +224,13 @@ namespace UnityEngine
 		{
 			foreach (var g in Hierarchy (go).Where (g => g.activeSelf))
 				foreach (var b in g.components.OfType<MonoBehaviour> ().ToList ()) {
-					if (!b.awoken) continue;
-					if (nowActive) {
-						if (b.enabled) Call (b, "OnEnable");
-						if (!b.started) pending.Add (b);
-					} else
+					if (!nowActive)
 						routines.ForEach (c => c.done |= c.owner == b);
+					else {
+						if (b.awoken && b.enabled) Call (b, "OnEnable");
+						if (!b.started && g.inScene) pending.Add (b);
+					}
 				}
-			foreach (var g in Hierarchy (go).Where (g => g.activeSelf && nowActive))
-				foreach (var b in g.components.OfType<MonoBehaviour> ().Where (b => !b.awoken && !pending.Contains (b) && g.inScene))
-					pending.Add (b);
 		}
 
 		// VISIBILITY -------------------------------------------------------------------

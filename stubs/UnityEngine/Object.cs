@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -89,10 +88,9 @@ namespace UnityEngine
 
 		public void SendMessage (string methodName, object value = null) => Engine.SendMessage (this, methodName, value);
 
-		public static GameObject Find (string name) => Engine.objects.FirstOrDefault (g => g.name == name && g.inScene && !g.destroyed && g.activeInHierarchy);
+		public static GameObject Find (string name) => Engine.Active ().FirstOrDefault (g => g.name == name);
 
-		public static GameObject[] FindGameObjectsWithTag (string tag) =>
-			Engine.objects.Where (g => g.tag == tag && g.inScene && !g.destroyed && g.activeInHierarchy).ToArray ();
+		public static GameObject[] FindGameObjectsWithTag (string tag) => Engine.Active ().Where (g => g.tag == tag).ToArray ();
 	}
 
 	public class Component : Object
