@@ -24,7 +24,7 @@ public class CombatTests : World
 	}
 
 	[Fact]
-	public void TouchingTheSwordGivesItAndRaisesItsSocleThenXSwingsIt ()
+	public void TouchingTheSwordGivesItAndRaisesItsSocleThenASwingAtItLightsItAndTakesTheLightAndCamera ()
 	{
 		Level (1);
 		var socle = Find ("Socle CameraTargettable").transform;
@@ -36,8 +36,13 @@ public class CombatTests : World
 		Assert.Null (Find ("swordObtainable"));
 		Engine.Step (300);
 		Assert.Equal (0, socle.position.y, 2);
+		WalkTo (new Vector3 (-15, 0, 6.5f));
+		Stick (0, 0.5f, 2);
 		Press ("xButton");
-		Assert.Equal ("player_attacking", PlayerAnim.currentState);
+		Engine.Step (60);
+		Assert.Equal (1, socle.GetChild (0).GetComponent<Renderer> ().material.GetColor ("_EmissionColor").r, 2);
+		Assert.Equal (socle, Light.currentTarget);
+		Assert.Equal (socle, Camera.main.GetComponent<cameraFollow_script> ().target);
 		NoErrors ();
 	}
 
@@ -90,7 +95,7 @@ public class CombatTests : World
 	{
 		Level (1);
 		var socle = Find ("Socle CameraTargettable");
-		socle.transform.position = new Vector3 (0, 3, -7.5f);
+		socle.transform.position = new Vector3 (0, 0, -7.5f);
 		var other = Block ("otherSocle", new Vector3 (20, 0, 10), 14, "cameraTargettable");
 		other.AddComponent<AudioSource> ();
 		Scenes.Make ("light", other.transform).AddComponent<MeshRenderer> ();

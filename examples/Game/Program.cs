@@ -1,14 +1,17 @@
 // The start: plays the engine's part. It loads scene 0 (the main menu), builds each scene the scripts load, and steps
 // frames with the input read from the standard input, a line at a time:
 //   N [Axis=value ...] [held buttons or keys ...]   held for N frames
-//   click METHOD [ARG]                              a menu button's click: that public method of the active menuFunction_script
+//   click BUTTON                                    a click on that button of the menus on screen, by its object's name
 //   # a comment
-// After each line it prints one status line, then the errors the stand-in logged since the last line.
+// After each line it prints one status line (or, for a click that can't go through, one line saying why), then the errors
+// the stand-in logged since the last line.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -20,8 +23,9 @@ public static class Program
 		while (!Engine.quit && (line = Console.ReadLine ()) != null) {
 			var words = line.Split ('#') [0].Split (' ', StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) continue;
+			string refused = null;
 			if (words [0] == "click")
-				Click (words [1], words.Length > 2 ? int.Parse (words [2]) : (int?)null);
+				refused = Click (words.Length > 1 ? words [1] : "");
 			else {
 				foreach (var axis in new[] { "Horizontal", "Vertical" }) Engine.SetAxis (axis, 0);
 				foreach (var w in words.Skip (1).Where (w => w.Contains ('='))) {
@@ -31,7 +35,7 @@ public static class Program
 				Engine.Hold (words.Skip (1).Where (w => !w.Contains ('=')).ToArray ());
 				Engine.Step (int.Parse (words [0]));
 			}
-			Console.WriteLine (Status ());
+			Console.WriteLine (refused ?? Status ());
 			for (; logged < Engine.errors.Count; logged++) Console.WriteLine ("  error: " + Engine.errors [logged]);
 		}
 	}
@@ -39,10 +43,23 @@ public static class Program
 	// the menu object of the active scene: mainMenu in the main menu, menu in a level
 	static GameObject Menu () => new[] { "mainMenu", "menu" }.Select (GameObject.Find).FirstOrDefault (g => g != null);
 
-	static void Click (string method, int? arg)
+	static IEnumerable<Transform> Below (Transform t) =>
+		Enumerable.Range (0, t.childCount).Select (t.GetChild).SelectMany (c => Below (c).Prepend (c));
+
+	// as the EventSystem does, a click presses a button only when its object is active in the hierarchy and the Button is
+	// enabled and interactable; it calls what the scene's onClick would (Scenes.onClick). Null when pressed, else why not.
+	static string Click (string name)
 	{
-		var script = Menu ()?.GetComponent<menuFunction_script> ();
-		typeof (menuFunction_script).GetMethod (method).Invoke (script, arg.HasValue ? new object[] { arg.Value } : null);
+		var menu = Menu ();
+		var buttons = menu == null ? new Button[0] : Below (menu.transform).Where (t => t.name == name)
+			.Select (t => t.GetComponent<Button> ()).Where (b => b != null).ToArray ();
+		if (buttons.Length == 0) return "click " + name + ": no such button in the menus";
+		var button = buttons.FirstOrDefault (b => b.gameObject.activeInHierarchy && b.enabled && b.interactable);
+		if (button == null) return "click " + name + ": the button can't be pressed (hidden, disabled or not interactable)";
+		if (!Scenes.onClick.TryGetValue (button.transform.parent.name + "/" + name, out var handler))
+			return "click " + name + ": the button has no handler (B or Escape leaves this menu)";
+		menu.SendMessage (handler.method, handler.arg);
+		return null;
 	}
 
 	public static string Status ()

@@ -12,6 +12,31 @@ public static class Scenes
 	public static readonly Vector3[] path = { new Vector3 (10, 0, 0), new Vector3 (-10, 0, 5), new Vector3 (0, 0, 15) };
 	public const float cameraHeight = 39.26f, cameraSize = 20;
 
+	// the scene's onClick of each menu button, by its parent's name and its own: the public method of menuFunction_script
+	// it calls, and its int argument where it has one
+	public static readonly Dictionary<string, (string method, object arg)> onClick = new Dictionary<string, (string, object)> {
+		["startMenu/newGame"] = ("initEraseProgressionMenu", null),
+		["startMenu/continue"] = ("continueGame", null),
+		["startMenu/selectLevel"] = ("initSelectMenu", null),
+		["startMenu/quit"] = ("initConfirmMenu", null),
+		["selectLevelMenu/level1"] = ("loadLevelFromStart", 1),
+		["selectLevelMenu/level2"] = ("loadLevelFromStart", 2),
+		["selectLevelMenu/level3"] = ("loadLevelFromStart", 3),
+		["selectLevelMenu/level4"] = ("loadLevelFromStart", 4),
+		["confirmMenu/yes"] = ("quit", null),
+		["confirmMenu/no"] = ("returnToLastMenu", null),
+		["eraseProgressionMenu/yes"] = ("newGame", null),
+		["eraseProgressionMenu/no"] = ("returnBackFromProgressionErase", null),
+		["pauseMenu/resume"] = ("resume", null),
+		["pauseMenu/restart"] = ("restart", null),
+		["pauseMenu/backToMainMenu"] = ("backToMainMenu", null),
+		["pauseMenu/quit"] = ("initConfirmMenu", null),
+		["deathMenu/restart"] = ("deathRestart", null),
+		["panel/nextLevel"] = ("goToNextLevel", null),
+		["panel/backToMainMenu"] = ("backToMainMenu", null),
+		["panel/quit"] = ("initConfirmMenu", null),
+	};
+
 	/// <summary>A fresh world with the game's scenes, PlayerPrefs kept in the given file, scene 0 (the main menu) loading.</summary>
 	public static void Start (string playerPrefsPath = null)
 	{
@@ -313,9 +338,9 @@ public static class Scenes
 		Add<AudioSource> (cube).clip = Clip ();
 		Add<cube_script> (cube).Smoke = smoke;
 
-		// THE SWORD ON ITS SOCLE
+		// THE SWORD ON ITS SOCLE, raised, its box from its foot up: sword_obtainable lowers it, top at the floor
 		var socle = Make ("Socle CameraTargettable", null, new Vector3 (-15, 0, 10), 14, "cameraTargettable");
-		Box (socle, new Vector3 (3, 6, 3)).center = new Vector3 (0, -3, 0);
+		Box (socle, new Vector3 (3, 5.95f, 3)).center = new Vector3 (0, 2.975f, 0);
 		Add<AudioSource> (socle);
 		Rendered ("socleLight", socle.transform);
 		Make ("stillPart", socle.transform);
