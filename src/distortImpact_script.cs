@@ -29,7 +29,7 @@ public class distortImpact_script : MonoBehaviour {
 		}
 	}
 
-	void playImpact (int i){
+	void playImpact (float i){
 
 		float f = i;
 		if(f > 110){

@@ -186,7 +186,10 @@ public class CombatTests : World
 		Assert.Equal ("player_dying", PlayerAnim.currentState);
 		Engine.Step (60);
 		Assert.True (Find ("menu").transform.GetChild (1).gameObject.activeSelf);
-		Assert.True (Find ("lightBeam").transform.GetChild (0).GetComponent<UnityEngine.Light> ().intensity < 1);
+		var light = Find ("lightBeam").transform.GetChild (0).GetComponent<UnityEngine.Light> ();
+		Assert.True (light.intensity < 1);
+		Engine.Step (1500);
+		Assert.Equal (0, light.intensity);
 		Find ("menu").GetComponent<menuFunction_script> ().deathRestart ();
 		Engine.Step (60);
 		Assert.Equal ("Level_1", SceneManager.GetActiveScene ().name);

@@ -131,8 +131,8 @@ public class LightTests : World
 		var light = cube.transform.GetChild (0).GetComponent<UnityEngine.Light> ();
 		Assert.True (light.intensity > 0.95f);
 		Find ("hb").GetComponent<healthBar_script> ().health = 0;
-		Engine.Step (300);
-		Assert.True (light.intensity < 0.95f);
+		Engine.Step (1500);
+		Assert.Equal (0, light.intensity);
 		var alpha = BeamAlpha (cube);
 		Engine.Step (10);
 		Assert.Equal (alpha, BeamAlpha (cube));

@@ -73,6 +73,15 @@ public class PlayerTests : World
 		NoErrors ();
 	}
 
+	[Fact]
+	public void ALevelWithALightCubeInPlaceOfTheBeamStartsThePlayerToo ()
+	{
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Find ("lightBeam").name = "lightBeamCube";
+		Level (1);
+		Assert.Equal ("player_idle", PlayerAnim.currentState);
+		Assert.DoesNotContain (Engine.errors, e => e.StartsWith ("player_move_script"));
+	}
+
 	static void SceneManager_Load (int i)
 	{
 		UnityEngine.SceneManagement.SceneManager.LoadScene (i);

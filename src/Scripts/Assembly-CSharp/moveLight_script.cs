@@ -31,6 +31,7 @@ public class moveLight_script : MonoBehaviour
 	Transform lightBeamImpactChild;
 	ParticleSystem ImpactParticles;
 	bool stopScript;
+	IEnumerator lightingUp;
 
 	void Awake ()
 	{
@@ -78,7 +79,7 @@ public class moveLight_script : MonoBehaviour
 		}
 
 		childLight.intensity = 0;
-		StartCoroutine (setIntensityTo (startIntensity));
+		StartCoroutine (lightingUp = setIntensityTo (startIntensity));
 		impact = transform.GetChild (2).gameObject;
 		Vector3 newPos = new Vector3 (currentTarget.position.x, transform.position.y, currentTarget.position.z);
 		transform.position = newPos;
@@ -283,6 +284,7 @@ public class moveLight_script : MonoBehaviour
 	void turnOffLight ()
 	{
 		playerDead = true;
+		StopCoroutine (lightingUp);
 		StartCoroutine (setIntensityTo (0));
 	}
 
@@ -303,10 +305,11 @@ public class moveLight_script : MonoBehaviour
 
 	IEnumerator setIntensityTo (float f)
 	{
-		while (childLight.intensity != f) {
+		while (Mathf.Abs (childLight.intensity - f) > 0.01f) {
 			childLight.intensity = Mathf.Lerp (childLight.intensity, f, Time.deltaTime * 0.2f);
 			yield return null;
 		}
+		childLight.intensity = f;
 	}
 
 	IEnumerator setEndlightIntensity (float f)

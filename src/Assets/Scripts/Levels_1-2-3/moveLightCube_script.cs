@@ -18,6 +18,7 @@ public class moveLightCube_script : MonoBehaviour {
 	bool playerDead;
 	bool stop;
 	GameObject mainCamera;
+	IEnumerator lightingUp;
 	
 	void Awake () {
 		r = transform.GetChild (4).GetComponent<Renderer> ();
@@ -28,7 +29,7 @@ public class moveLightCube_script : MonoBehaviour {
 		childLight = transform.GetChild (0).GetComponent<Light> ();
 		startIntensity = childLight.intensity;
 		childLight.intensity = 0;
-		StartCoroutine (setIntensityTo (startIntensity));
+		StartCoroutine (lightingUp = setIntensityTo (startIntensity));
 
 		impact = transform.GetChild (2).gameObject;
 
@@ -99,14 +100,16 @@ public class moveLightCube_script : MonoBehaviour {
 
 	void turnOffLight () {
 		playerDead = true;
+		StopCoroutine (lightingUp);
 		StartCoroutine (setIntensityTo (0f));
 	}
 
 	IEnumerator setIntensityTo (float f) {
-		while (childLight.intensity != f) {
+		while (Mathf.Abs (childLight.intensity - f) > 0.01f) {
 			childLight.intensity = Mathf.Lerp (childLight.intensity, f, Time.deltaTime * 0.2f);
 			yield return null;
 		}
+		childLight.intensity = f;
 	}
 
 	IEnumerator setEndlightIntensity (float f) {

@@ -151,7 +151,7 @@ public class player_move_script : MonoBehaviour {
 		fakeGrab.SetActive (false);
 
 		// CHECK IF SWORD OR BOW ARE ACTIVATED
-		if (lightBeam.GetComponent<moveLight_script>().followingTarget) {
+		if (lightBeam != null && lightBeam.GetComponent<moveLight_script>().followingTarget) {
 			handSword.SetActive (false);
 			transform.GetChild (0).GetChild (2).GetChild (1).GetChild (0).gameObject.SetActive (true);
 			hasSword = true;
