@@ -658,7 +658,7 @@ public class player_move_script : MonoBehaviour {
 
 
 			// UP POSITION
-			float diffAngle = 57.29578f * angle;
+			float diffAngle = Mathf.Rad2Deg * angle;
 			if (rb.velocity.z > 0 && diffAngle > -90 && diffAngle < 90 && !isGrounded) {
 				bool hit = Physics.Raycast (new Vector3 (transform.position.x, transform.position.y, respawnPos.z), -Vector3.up, Mathf.Infinity, (1 << 8) | (1 << 23));
 				if(hit) {
