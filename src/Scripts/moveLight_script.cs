@@ -227,9 +227,9 @@ public class moveLight_script : MonoBehaviour
 	{
 		pongValue = Mathf.PingPong (Time.time * 0.2f, 2);
 		r.material.mainTextureScale = new Vector2 (-4 + pongValue, 0.33f);
-		Vector2 val = r.material.GetTextureOffset ("_MainTex");
-		val.x += 0.005f;
-		r.material.SetTextureOffset ("_MainTex", val);
+		Vector2 offset = r.material.GetTextureOffset ("_MainTex");
+		offset.x += 0.005f;
+		r.material.SetTextureOffset ("_MainTex", offset);
 	}
 
 	void goTo (int i)

@@ -59,7 +59,7 @@ public class cube_script : MonoBehaviour {
 
 		lb = GameObject.Find ("lightBeam");
 
-		Invoke ("setCurrrentTargetAtStart", 0.5f);
+		Invoke ("setCurrentTargetAtStart", 0.5f);
 
 		lastFather = transform.parent;
 
@@ -223,7 +223,7 @@ public class cube_script : MonoBehaviour {
 		hasLanded = true;
 	}
 
-	void setCurrrentTargetAtStart () {
+	void setCurrentTargetAtStart () {
 		if (lb.transform.position.x == transform.position.x) {
 			if (lb.transform.position.z == transform.position.z) {
 				mainCamera.GetComponent<cameraFollow_script> ().setTarget (transform);

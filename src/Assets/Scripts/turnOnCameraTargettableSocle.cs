@@ -35,10 +35,10 @@ public class turnOnCameraTargettableSocle : MonoBehaviour
 
     void FixedUpdate()
     {
-        Vector2 v2lb = new Vector2(transform.position.x, transform.position.z);
+        Vector2 v2socle = new Vector2(transform.position.x, transform.position.z);
         Vector2 v2lightbeam = new Vector2(lb.transform.position.x, lb.transform.position.z);
 
-        if (v2lb != v2lightbeam)
+        if (v2socle != v2lightbeam)
         {
             if (r.material.GetColor("_EmissionColor").r == 1.0f)
             {

@@ -15,9 +15,9 @@ public class shootAtPlayer_script : MonoBehaviour {
 	}
 
 	IEnumerator shootArrow() {
-		GameObject A = Instantiate(arrow, transform.position, transform.rotation) as GameObject;
-		A.GetComponent<arrow_script>().speed = 20;
-		A.gameObject.layer = 20;
+		GameObject newArrow = Instantiate(arrow, transform.position, transform.rotation) as GameObject;
+		newArrow.GetComponent<arrow_script>().speed = 20;
+		newArrow.gameObject.layer = 20;
 		yield return new WaitForSeconds(2f);
 		StartCoroutine(shootArrow());
 	}

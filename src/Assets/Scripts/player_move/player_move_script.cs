@@ -64,7 +64,7 @@ public class player_move_script : MonoBehaviour {
 	// LANDING
 	bool landingFlag;
 	int frameCount;
-	float enLevelUpSpeed = 0.1f;
+	float endLevelUpSpeed = 0.1f;
 	Collider lastPlatStepped, currentPlat;
 	float distToGround;
 	Vector3 screenLandingPos, lastVelocity;
@@ -224,10 +224,10 @@ public class player_move_script : MonoBehaviour {
 					GameObject.Find("menu").transform.GetChild(2).gameObject.SetActive(true);
 				}
 
-				if (enLevelUpSpeed < 4) {
-					enLevelUpSpeed = Mathf.Lerp(enLevelUpSpeed, 0.5f, 0.025f * Time.deltaTime);
+				if (endLevelUpSpeed < 4) {
+					endLevelUpSpeed = Mathf.Lerp(endLevelUpSpeed, 0.5f, 0.025f * Time.deltaTime);
 				}
-				transform.position = newTargetPos + Vector3.up * enLevelUpSpeed;
+				transform.position = newTargetPos + Vector3.up * endLevelUpSpeed;
 			}
 		} else if (currentState != deathState && currentState != deadState && Time.timeScale != 0) {
 			// calculate joystick direction
@@ -239,7 +239,7 @@ public class player_move_script : MonoBehaviour {
 			} else {
 				sceneData.setPlayerIsFalling(false);
 			}
-			CaclulateDistToGround();
+			CalculateDistToGround();
 			isGroundedEvent();
 			inputHandler();
 			movement();
@@ -310,7 +310,7 @@ public class player_move_script : MonoBehaviour {
 
 		float maxShadowSize = 60;
 
-		CaclulateDistToGround ();
+		CalculateDistToGround ();
 		float distanceBetweenPlayerAndShadow = Vector3.Distance(transform.position, shadowPlayer.position);
 
 		// Set shadow size between a range and a multiplier
@@ -509,11 +509,11 @@ public class player_move_script : MonoBehaviour {
 					// CALCOLI PER LO SPOSTAMENTO DEL FAKE GRAB
 					Vector3 newDistance = currentGrab.position;
 					float orthographicHeight = Camera.main.orthographicSize * 2;
-					float orthographicWith = orthographicHeight * Camera.main.aspect;
+					float orthographicWidth = orthographicHeight * Camera.main.aspect;
 					if (grabbingDir.x == 1) {
-						newDistance.x -= orthographicWith;
+						newDistance.x -= orthographicWidth;
 					} else if (grabbingDir.x == -1) {
-						newDistance.x += orthographicWith;
+						newDistance.x += orthographicWidth;
 					} else if (grabbingDir.y == 1) {
 						newDistance.z -= orthographicHeight * 2;
 					} else if (grabbingDir.y == -1) {
@@ -908,7 +908,7 @@ public class player_move_script : MonoBehaviour {
 			// diversi valori per dash diversi
 			if (anim.GetFloat ("actionIndex") == 0 || anim.GetFloat ("actionIndex") == 1 ||
 				anim.GetFloat ("actionIndex") == 2) {
-				CaclulateDistToGround ();
+				CalculateDistToGround ();
 
 				if (hasCrossScreenDashing && isGrounded && distToGround < 0.2f) {
 					anim.Play ("player_running");
@@ -1108,9 +1108,9 @@ public class player_move_script : MonoBehaviour {
 	}
 
 	void clothHandler () {
-		float angleInDgree = angle * Mathf.Rad2Deg;
+		float angleInDegree = angle * Mathf.Rad2Deg;
 		float lastAngleGrad = lastAngle * Mathf.Rad2Deg;
-		float diffAngle = Mathf.Abs (angleInDgree - lastAngleGrad);
+		float diffAngle = Mathf.Abs (angleInDegree - lastAngleGrad);
 		if (diffAngle >= 30 && speed > 18) {
 			InstantiateRunSmoke ();
 		}
@@ -1250,7 +1250,7 @@ public class player_move_script : MonoBehaviour {
 		else if (collision.gameObject.layer == 8 || collision.gameObject.layer == 23) {
 
 			if (currentState == actionState) {
-				CaclulateDistToGround ();
+				CalculateDistToGround ();
 				if (distToGround < 0.2f) {
 					StartCoroutine (backToRunState ());
 				}
@@ -1328,7 +1328,7 @@ public class player_move_script : MonoBehaviour {
 		if (collision.gameObject.layer == 8 || collision.gameObject.layer == 23) {
 
 			// RESPAWN POS, OR PLAYER COLL WITHOUT FLAG LANDING
-			CaclulateDistToGround ();
+			CalculateDistToGround ();
 			if (distToGround < 1.5f && distToGround > 0) {
 
 				if (currentState == actionState && anim.GetFloat ("actionIndex") == 0) {
@@ -1399,7 +1399,7 @@ public class player_move_script : MonoBehaviour {
 			float width = Screen.width;
 			// SCALE THE PIXEL BY CAMERA SIZE
 			float orthographicHeight = mainCamera.orthographicSize * 2;
-			float orthographicWith = orthographicHeight * mainCamera.aspect;
+			float orthographicWidth = orthographicHeight * mainCamera.aspect;
 			sceneData.playerHasCrossedScreen = true;
 			StartCoroutine (setPlayerHasCrossedScreenBackToFalse ());
 
@@ -1413,12 +1413,12 @@ public class player_move_script : MonoBehaviour {
 
 			// RIGHT SCREEN LIMIT
 			if (screenPoint.x > width - xSide) {
-				newPos.x -= orthographicWith;
+				newPos.x -= orthographicWidth;
 			}
 
 			// LEFT SCREEN LIMIT
 			else if (screenPoint.x < xSide) {
-				newPos.x += orthographicWith;
+				newPos.x += orthographicWidth;
 			}
 
 			// UP LIMIT
@@ -1558,7 +1558,7 @@ public class player_move_script : MonoBehaviour {
 		}
 	}
 
-	void CaclulateDistToGround () {
+	void CalculateDistToGround () {
 		RaycastHit hit;
 		bool lastRayCastHit = Physics.Raycast (transform.position, -Vector3.up, out hit, Mathf.Infinity, (1 << 8) | (1 << 23));
 		if (lastRayCastHit) {
@@ -1834,19 +1834,19 @@ public class player_move_script : MonoBehaviour {
 			float height = Screen.height;
 			float width = Screen.width;
 			float orthographicHeight = Camera.main.orthographicSize * 2;
-			float orthographicWith = orthographicHeight * mainCamera.aspect;
+			float orthographicWidth = orthographicHeight * mainCamera.aspect;
 			orthographicHeight *= 2;
 			box = new Vector3 (box.x, box.y, box.z * 0.99f);
 
 			// right-left
 			if (predictionScreenPos.x > width - (10f + xOffSet)) {
-				Vector3 pointToCheck = new Vector3 (startPos.x - orthographicWith, startPos.y, startPos.z);
+				Vector3 pointToCheck = new Vector3 (startPos.x - orthographicWidth, startPos.y, startPos.z);
 				if (isTouchingSomething (pointToCheck, box)) {
 					return true;
 				}
 			} 
 			else if (predictionScreenPos.x < 10f + xOffSet) {
-				Vector3 pointToCheck = new Vector3 (startPos.x + orthographicWith, startPos.y, startPos.z);
+				Vector3 pointToCheck = new Vector3 (startPos.x + orthographicWidth, startPos.y, startPos.z);
 				if (isTouchingSomething (pointToCheck, box)) {
 					return true;
 				}
