@@ -7,9 +7,7 @@ public class dashSmoke_script : MonoBehaviour {
 
 	void Start () {
 
-		Vector3 v = dir;
-		v.y = -1f;
-		dir = v;
+		dir.y = -1f;
 
 		startPosY = transform.position.y;
 

@@ -29,9 +29,8 @@ public class distortImpact_script : MonoBehaviour {
 		}
 	}
 
-	void playImpact (float i){
+	void playImpact (float f){
 
-		float f = i;
 		if(f > 110){
 			f = 110;
 		}

@@ -89,7 +89,7 @@ public class instantiate_in_anim_script : MonoBehaviour {
 		Vector3 v = new Vector3(transform.position.x - dir.x,
 		                        transform.position.y + 1f,
 		                        transform.position.z - dir.z);
-		GameObject g = Instantiate(go[1], v, transform.rotation) as GameObject;
+		GameObject g = Instantiate(go[1], v, transform.rotation);
 
 		Renderer r = g.GetComponent<Renderer>();
 		Color c = r.material.GetColor("_TintColor");
@@ -176,7 +176,7 @@ public class instantiate_in_anim_script : MonoBehaviour {
 			                        transform.position.y - 1.8f,
 			                        transform.position.z + Random.Range(-range, range));
 			
-			GameObject g = Instantiate(go[4], v, Quaternion.identity) as GameObject;
+			GameObject g = Instantiate(go[4], v, Quaternion.identity);
 			g.transform.eulerAngles = new Vector3(90, 0, 0);
 		}
 	}

@@ -15,7 +15,7 @@ public class shootAtPlayer_script : MonoBehaviour {
 	}
 
 	IEnumerator shootArrow() {
-		GameObject newArrow = Instantiate(arrow, transform.position, transform.rotation) as GameObject;
+		GameObject newArrow = Instantiate(arrow, transform.position, transform.rotation);
 		newArrow.GetComponent<arrow_script>().speed = 20;
 		newArrow.gameObject.layer = 20;
 		yield return new WaitForSeconds(2f);

@@ -49,12 +49,12 @@ public class doorMat_script : MonoBehaviour {
 	void StartEmittingSmoke () {
 		for (int i = 0; i < 30; i++) {
 			Vector3 pos = rightSide.position + new Vector3 (Random.Range (0f, box.x * 2), -(box.y * 0.5f), Random.Range (2, -2));
-			GameObject go = (GameObject)Instantiate (smoke, pos, transform.rotation);
+			GameObject go = Instantiate (smoke, pos, transform.rotation);
 			go.transform.eulerAngles = new Vector3 (-90, 0, 0);
 			go.transform.localScale *= Random.Range (1f, 2f);
 
 			Vector3 pos2 = leftSide.position + new Vector3 (Random.Range (0f, -box.x * 2), -(box.y * 0.5f), Random.Range (2, -2));
-			GameObject go2 = (GameObject)Instantiate (smoke, pos2, transform.rotation);
+			GameObject go2 = Instantiate (smoke, pos2, transform.rotation);
 			go2.transform.eulerAngles = new Vector3 (-90, 0, 0);
 			go2.transform.localScale *= Random.Range (1f, 2f);
 		}

@@ -25,9 +25,7 @@ public class Level6_turnOffLight_StopLightBeam_script : MonoBehaviour
     void setLightIntensity()
     {
         float playerDist = Vector2.Distance(new Vector2(sceneData.playerPos.x, sceneData.playerPos.z), new Vector2(transform.position.x, transform.position.z));
-        float intensity = 0.0f;
-
-        intensity = Map(1.0f, 5.0f, 0.0f, startDist, playerDist-50.0f);
+        float intensity = Map(1.0f, 5.0f, 0.0f, startDist, playerDist-50.0f);
         pointLight.intensity = intensity;
 
         if (playerDist < 50.0f)

@@ -1218,7 +1218,7 @@ public class player_move_script : MonoBehaviour {
 		for (int i = 0; i < 5; i++) {
 			float plusX = 0.5f;
 			Vector3 _newPos = new Vector3 (transform.position.x + Random.Range (-plusX, plusX), transform.position.y - 2, transform.position.z + Random.Range (-plusX, plusX));
-			GameObject newSmoke = (GameObject)Instantiate (runSmoke, _newPos, Quaternion.identity);
+			GameObject newSmoke = Instantiate (runSmoke, _newPos, Quaternion.identity);
 			newSmoke.transform.eulerAngles = new Vector3 (90, 0, 0);
 		}
 	}
