@@ -58,7 +58,7 @@ public class fencesDistanceTriggered_Script : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.1f);
 
-		Destroy(GetComponent<fencesDistanceTriggered_Script>());
+		enabled = false;
 	}
 
 	IEnumerator waitPlayerToMove () {

@@ -125,7 +125,7 @@ public class instantiate_in_anim_script : MonoBehaviour {
 
 		while(dashFx_00_renderer.material.GetColor("_TintColor").a > 0){
 			
-			Color c = dashFx_01_renderer.material.GetColor("_TintColor");
+			Color c = dashFx_00_renderer.material.GetColor("_TintColor");
 			Color c_01 = dashFx_01_renderer.material.GetColor("_TintColor");
 			c.a -= 0.09f;
 			c_01.a -= 0.13f;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -93,7 +94,12 @@ public class ButtonTests : World
 		anim.controller ["open"] = open;
 		Engine.Step (1);
 		anim.Play ("open");
-		Engine.Step (30);
+		Engine.Step (5);
+		var glows = new[] { (0, 1), (0, 2), (1, 1), (1, 2), (1, 3) }.Select (p => mat.transform.GetChild (p.Item1).GetChild (p.Item2))
+			.Select (t => (t.childCount > 0 ? t.GetChild (0) : t).GetComponent<Renderer> ().material.GetColor ("_EmissionColor").r).ToArray ();
+		Assert.Single (glows.Distinct ());
+		Assert.InRange (glows [0], 0.05f, 0.5f);
+		Engine.Step (25);
 		var glow = mat.transform.GetChild (1).GetChild (3).GetChild (0).GetComponent<Renderer> ().material.GetColor ("_EmissionColor").r;
 		Assert.InRange (glow, 0.5f, 1f);
 		Assert.Equal (60, Find ("smokes").transform.childCount);

@@ -17,6 +17,10 @@ public class EffectsTests : World
 		Assert.Equal (Player.transform, Find ("player_trail").transform.parent);
 		Assert.True (Find ("player_trail").GetComponent<TrailRenderer> ().enabled);
 		Assert.True (Find ("dashFx_00").activeSelf);
+		var fade = Find ("dashFx_00").GetComponent<Renderer> ().material;
+		float alpha = fade.GetColor ("_TintColor").a;
+		Engine.Step (1);
+		Assert.Equal (alpha - 0.09f, fade.GetColor ("_TintColor").a, 3);
 		Assert.Equal (1, Count ("dashGhost(Clone)"));
 		Assert.Equal (0.5f, Find ("dashGhost(Clone)").GetComponent<Renderer> ().material.GetColor ("_TintColor").a);
 		var model = Player.transform.GetChild (0).gameObject;

@@ -50,20 +50,26 @@ public class GrabTests : World
 		Assert.Equal (screensZ * Height, fake.z, 2);
 	}
 
-	[Fact]
-	public void ACubePushedOffItsFloorFallsAndLandsWithSmoke ()
+	[Theory]
+	[InlineData (false)]
+	[InlineData (true)]
+	public void ACubePushedOffItsFloorFallsSilentlyAndLandsWithSmokeButNotIntoAWall (bool wall)
 	{
 		Level (1);
 		var floor = Find ("floor");
 		floor.transform.position = new Vector3 (0, -0.5f, 0);
 		floor.GetComponent<BoxCollider> ().size = new Vector3 (40, 1, 100);
 		Scenes.Box (Scenes.Make ("lower", null, new Vector3 (40, -0.5f, -40), 8), new Vector3 (40, 1, 40));
+		if (wall)
+			Scenes.Box (Scenes.Make ("wall", null, new Vector3 (40, 1, -40), 13), new Vector3 (40, 2, 40));
 		GrabFrom (new Vector3 (11.5f, 0, -5), 1, 0);
 		Stick (1, 0, 50);
 		Assert.Equal (19, Cube.layer);
+		Assert.False (Cube.GetComponent<AudioSource> ().isPlaying);
 		Assert.False (PlayerAnim.GetBool ("isGrabbing"));
 		Engine.Step (60);
-		Assert.Equal (23, Cube.layer);
+		Assert.Equal (wall ? 19 : 23, Cube.layer);
+		if (wall) return;
 		Assert.True (Cube.transform.position.z < -20);
 		var smoke = Find ("decorSmokeEmitter").transform;
 		Assert.Equal (Cube.transform.position.x, smoke.position.x, 2);

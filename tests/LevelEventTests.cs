@@ -25,7 +25,7 @@ public class LevelEventTests : World
 		Engine.Step (30);
 		Assert.Equal (0.69f, plank.position.y, 2);
 		Assert.True (plank.GetChild (0).GetComponent<AudioSource> ().isPlaying);
-		Assert.Null (fence.GetComponent<fencesDistanceTriggered_Script> ());
+		Assert.False (fence.GetComponent<fencesDistanceTriggered_Script> ().enabled);
 		Assert.Equal ("player_events", PlayerAnim.currentState);
 		NoErrors ();
 	}

@@ -57,7 +57,7 @@ public static class Program
 		var button = buttons.FirstOrDefault (b => b.gameObject.activeInHierarchy && b.enabled && b.interactable);
 		if (button == null) return "click " + name + ": the button can't be pressed (hidden, disabled or not interactable)";
 		if (!Scenes.onClick.TryGetValue (button.transform.parent.name + "/" + name, out var handler))
-			return "click " + name + ": the button has no handler (B or Escape leaves this menu)";
+			return "click " + name + ": the button has no handler";
 		menu.SendMessage (handler.method, handler.arg);
 		return null;
 	}

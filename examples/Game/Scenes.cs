@@ -12,13 +12,14 @@ public static class Scenes
 	public static readonly Vector3[] path = { new Vector3 (10, 0, 0), new Vector3 (-10, 0, 5), new Vector3 (0, 0, 15) };
 	public const float cameraHeight = 39.26f, cameraSize = 20;
 
-	// the scene's onClick of each menu button, by its parent's name and its own: the public method of menuFunction_script
+	// the scene's onClick of each menu button, by its parent's name and its own: the method of menuFunction_script
 	// it calls, and its int argument where it has one
 	public static readonly Dictionary<string, (string method, object arg)> onClick = new Dictionary<string, (string, object)> {
 		["startMenu/newGame"] = ("initEraseProgressionMenu", null),
 		["startMenu/continue"] = ("continueGame", null),
 		["startMenu/selectLevel"] = ("initSelectMenu", null),
 		["startMenu/quit"] = ("initConfirmMenu", null),
+		["selectLevelMenu/back"] = ("returnFromSelectMenu", null),
 		["selectLevelMenu/level1"] = ("loadLevelFromStart", 1),
 		["selectLevelMenu/level2"] = ("loadLevelFromStart", 2),
 		["selectLevelMenu/level3"] = ("loadLevelFromStart", 3),

@@ -132,7 +132,7 @@ public class moveLight_script : MonoBehaviour
 			}
 			if (SceneManager.GetActiveScene ().buildIndex >= 1) {
 				if (SceneManager.GetActiveScene ().buildIndex <= 4) {
-					if (Input.GetButton ("centerButton") && pathPos [index + 1] != null) {
+					if (Input.GetButton ("centerButton") && index + 1 < pathPos.Length && pathPos [index + 1] != null) {
 						if (Input.GetButtonDown ("backButton")) {
 							index++;
 							player.transform.position = new Vector3 (pathPos [index - 1].transform.position.x, player.position.y, pathPos [index - 1].transform.position.z);

@@ -158,7 +158,7 @@ public class cube_script : MonoBehaviour {
 
 
 		d = Vector3.Distance (lastPos, transform.position);
-		if (d > 0.05f && transform != father) {
+		if (d > 0.05f && transform.parent != father) {
 			if (!isEmittingSmoke) {
 				isEmittingSmoke = true;
 				StartCoroutine (emitSmokes ());
@@ -287,7 +287,7 @@ public class cube_script : MonoBehaviour {
 
 		
 		if (a1 || a2 || a3 || a4 || b1 || b2) {
-			return false;
+			return true;
 		}
 		else {
 			return false;

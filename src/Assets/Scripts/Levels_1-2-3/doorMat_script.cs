@@ -38,8 +38,8 @@ public class doorMat_script : MonoBehaviour {
 	void FixedUpdate () {
 		for (int i = 0; i < r.Length; i++) {
 			r [i].material.Lerp (mat, white, lerp);
-			lerp = Mathf.MoveTowards (lerp, targetLerp, Time.deltaTime * 2.5f);
 		}
+		lerp = Mathf.MoveTowards (lerp, targetLerp, Time.deltaTime * 2.5f);
 	}
 
 	void setTargetLerp (float f) {

@@ -572,6 +572,8 @@ public class player_move_script : MonoBehaviour {
 		fakeGrab.GetComponent<fakeGrab_script> ().father = null;
 
 		fakeGrab.SetActive (false);
+		Destroy (fakeGrab.GetComponent<MeshFilter> ().sharedMesh);
+		Destroy (fakeGrab.GetComponent<Renderer> ().material);
 		currentGrab.transform.parent = cgFather;
 		currentGrab = null;
 	}
@@ -1471,7 +1473,7 @@ public class player_move_script : MonoBehaviour {
 					playerCam.cullingMask &= ~(1 << 9);
 					playerCam.cullingMask &= ~(1 << 10);
 					speed = 0;
-					rb.velocity.Set(0, 0, 0);
+					rb.velocity = Vector3.zero;
 					gravity = 0;
 					startCoroutineResetCloth();
 					landingFlag = true;
@@ -1508,7 +1510,7 @@ public class player_move_script : MonoBehaviour {
 					playerDidCrossUp = false;
 
 					// fix grab collider
-					if (anim.GetBool ("isGrabbing")) {
+					if (anim.GetBool ("isGrabbing") && currentGrab != null) {
 						currentGrab.transform.parent = transform;
 					}
 
