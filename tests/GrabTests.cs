@@ -27,8 +27,11 @@ public class GrabTests : World
 		Stick (1, 0.5f, 40);
 		Assert.Equal (-5, Cube.transform.position.z, 2);
 		Assert.True (Cube.transform.position.x > 17);
+		var copies = new Object[] { fake.GetComponent<MeshFilter> ().sharedMesh, fake.GetComponent<Renderer> ().material };
 		Engine.Hold ();
 		Engine.Step (2);
+		Assert.All (copies, copy => Assert.True (copy == null));
+		Assert.True (Cube.GetComponent<MeshFilter> ().sharedMesh != null && Cube.GetComponent<Renderer> ().material != null);
 		Assert.False (PlayerAnim.GetBool ("isGrabbing"));
 		Assert.Equal ("cubes", Cube.transform.parent.name);
 		Assert.False (fake.activeSelf);

@@ -4,10 +4,10 @@ using Xunit;
 
 public class LevelEventTests : World
 {
-	static GameObject Fence (Vector3 at)
+	static GameObject Fence (Vector3 at, int planks = 3)
 	{
 		var fence = Scenes.Make ("fence", null, at);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < planks; i++)
 			Scenes.Make ("sound", Scenes.Make ("plank" + i, fence.transform, new Vector3 (i, 0.69f, 0)).transform).AddComponent<AudioSource> ();
 		fence.AddComponent<fencesDistanceTriggered_Script> ();
 		return fence;
@@ -17,16 +17,18 @@ public class LevelEventTests : World
 	public void FencesRiseWhenThePlayerHavingMovedComesNear ()
 	{
 		Level (1);
-		var fence = Fence (new Vector3 (0, 0, 15));
+		var fence = Fence (new Vector3 (0, 0, 15), 12);
 		Engine.Step (60);
 		var plank = fence.transform.GetChild (0);
 		Assert.Equal (0.69f - 6.4f, plank.position.y, 2);
+		Time.timeScale = 2; // frames of 0.04 s, as at 25 frames a second
 		Stick (0.3f, 0, 3);
-		Engine.Step (30);
-		Assert.Equal (0.69f, plank.position.y, 2);
-		Assert.True (plank.GetChild (0).GetComponent<AudioSource> ().isPlaying);
-		Assert.False (fence.GetComponent<fencesDistanceTriggered_Script> ().enabled);
+		Engine.Step (2);
 		Assert.Equal ("player_events", PlayerAnim.currentState);
+		Engine.Step (28);
+		Assert.All (Enumerable.Range (0, 12), i => Assert.Equal (0.69f, fence.transform.GetChild (i).position.y, 2));
+		Assert.True (plank.GetChild (0).GetComponent<AudioSource> ().isPlaying && fence.transform.GetChild (11).GetChild (0).GetComponent<AudioSource> ().isPlaying);
+		Assert.False (fence.GetComponent<fencesDistanceTriggered_Script> ().enabled);
 		NoErrors ();
 	}
 

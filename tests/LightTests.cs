@@ -42,6 +42,10 @@ public class LightTests : World
 		Assert.Equal (Scenes.path [1].x, Player.transform.position.x, 2);
 		Assert.Equal (Scenes.path [1].z, Player.transform.position.z, 1);
 		Assert.Equal (Scenes.path [2].x, Camera.main.transform.position.x, 0);
+		sceneData.cheatActivated = true;
+		Press ("centerButton");
+		Assert.Equal (2, Light.index);
+		NoErrors ();
 	}
 
 	[Fact]

@@ -41,13 +41,16 @@ public class MenuTests : World
 	}
 
 	[Fact]
-	public void SelectLevelKeepsLevelsNotCompletedLockedLoadsFromTheStartAndBOrEscapeLeave ()
+	public void SelectLevelKeepsLevelsNotCompletedLockedLoadsFromTheStartAndBackBOrEscapeLeave ()
 	{
 		MainMenu (("currentLevel", 3), ("Level_1_completed", 1), ("Level_2_completed", 1), ("level_index_2", 2));
 		Menu.initSelectMenu ();
 		var select = Find ("selectLevelMenu").transform;
 		Assert.Equal (new[] { true, true, false, false }, new[] { 1, 2, 3, 4 }.Select (i => select.GetChild (i).GetComponent<Button> ().interactable));
 		Press ("bButton");
+		Assert.True (Active ("startMenu") && !Active ("selectLevelMenu"));
+		Menu.initSelectMenu ();
+		Find ("mainMenu").SendMessage (Scenes.onClick ["selectLevelMenu/back"].method);
 		Assert.True (Active ("startMenu") && !Active ("selectLevelMenu"));
 		Menu.initSelectMenu ();
 		Press ("Escape");

@@ -128,6 +128,21 @@ public class PlayerTests : World
 		NoErrors ();
 	}
 
+	[Fact]
+	public void GrabbingAWallThatPutsThePlayerOverTheEdgeCrossesTheScreenToo ()
+	{
+		Level (1);
+		Scenes.Box (Scenes.Make ("stoneWall", null, new Vector3 (39.6f, 2, -10), 13), new Vector3 (2, 4, 4));
+		WalkTo (new Vector3 (41.4f, 0, -4));
+		WalkTo (new Vector3 (41.4f, 0, -10));
+		Stick (-0.3f, 0, 3);
+		Engine.Step (10);
+		Engine.Hold ("yButton");
+		Engine.Step (2);
+		Assert.True (Player.transform.position.x < 0);
+		NoErrors ();
+	}
+
 	[Theory]
 	[InlineData (1, 0, -64, 0)]
 	[InlineData (-1, 0, 64, 0)]
